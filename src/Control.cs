@@ -368,9 +368,7 @@ public class Control : MonoBehaviour {
 	}
 
 	private void CheckIsOnFloor() {
-		// NameToLayer returns a layer index, not a bit mask, so the complement is applied to the
-		// index itself.
-		int mask = ~LayerMask.NameToLayer("Ball");
+		int mask = ~(1 << LayerMask.NameToLayer("Ball"));
 		// The ray reaches 0.2 past the collider radius, so small gaps or slopes still count as
 		// being on the floor.
 		isOnFloor = Physics.Raycast(new Ray(transform.position, Vector3.down), sphereCollider.radius + 0.2f, mask);

@@ -24,11 +24,9 @@ public class EyesFollowPlayer : MonoBehaviour
 	
 	// Update is called once per frame
 	void Update () {
-		// The Mathf.Clamp results are discarded, so the differences stay unclamped here; only the
-		// final Clamp calls limit the offset.
 		float difference = (player.transform.position.x - transform.position.x);
 		
-		Mathf.Clamp(difference, playerDistanceMinX, playerDistanceMaxX);
+		difference = Mathf.Clamp(difference, playerDistanceMinX, playerDistanceMaxX);
 		
 		difference -= playerDistanceMinX;
 		// Normalises to 0 to 1 across the min to max range; with the default min of 0 and max of
@@ -36,7 +34,7 @@ public class EyesFollowPlayer : MonoBehaviour
 		difference /= (playerDistanceMaxX-playerDistanceMinX);
 			
 		float difference2 = (transform.position.z - player.transform.position.z);
-		Mathf.Clamp(difference2, playerDistanceMinZ, playerDistanceMaxZ);
+		difference2 = Mathf.Clamp(difference2, playerDistanceMinZ, playerDistanceMaxZ);
 		
 		difference2 -= playerDistanceMinZ;
 		difference2 /= (playerDistanceMaxZ-playerDistanceMinZ);
