@@ -68,5 +68,4 @@ public static class Screen {
 
 public static class SleepTimeout {
 	public const int NeverSleep = -1;
-	public const int SystemSetting = -2;
 }

@@ -25,10 +25,7 @@ public class Renderer : Component {
 	Material own;
 	public Material sharedMaterial = new Material();
 	/// A copy of its own, made on first use.
-	public Material material {
-		get => own ??= new Material(sharedMaterial);
-		set => own = value;
-	}
+	public Material material => own ??= new Material(sharedMaterial);
 }
 
 public class MeshRenderer : Renderer { }

@@ -71,7 +71,6 @@ public class Transform : Component {
 	}
 
 	public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
-	public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 	public Vector3 forward => rotation * Vector3.forward;
 	public Vector3 right => rotation * Vector3.right;
 	public Vector3 up {
