@@ -45,7 +45,6 @@ internal static class Engine {
 
 	internal static void Report(Exception e) {
 		Console.WriteLine("EXCEPTION: " + e.GetType().Name + ": " + e.Message);
-		if (Environment.GetEnvironmentVariable("STUB_TRACE") != null) Console.WriteLine(e.StackTrace);
 	}
 
 	internal static void Awake(MonoBehaviour mb) {

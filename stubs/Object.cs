@@ -120,8 +120,6 @@ public class Component : Object {
 	public override string name { get => go.name; set => go.name = value; }
 	public string tag { get => go.tag; set => go.tag = value; }
 	public T GetComponent<T>() => go.GetComponent<T>();
-	public T[] GetComponents<T>() => go.GetComponents<T>();
-	public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
 }
 
 public class Behaviour : Component {

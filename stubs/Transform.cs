@@ -27,10 +27,7 @@ public class Transform : Component {
 		foreach (Transform child in children) child.parentTransform = t;
 	}
 
-	public Transform parent {
-		get => parentTransform;
-		set => SetParent(value, true);
-	}
+	public Transform parent => parentTransform;
 
 	public void SetParent(Transform p) => SetParent(p, true);
 	public void SetParent(Transform p, bool worldPositionStays) {
