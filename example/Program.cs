@@ -92,8 +92,12 @@ public static class Commands
 				for (int f = 0; f < frames; f++)
 				{
 					Application.Step();
-					// an Ended finger leaves after the frame that saw it end
-					Input.touches = Array.FindAll(Input.touches, t => t.phase != TouchPhase.Ended);
+					// an Ended finger leaves after the frame that saw it end; a Began one is Stationary after it
+					Input.touches = Array.ConvertAll(Array.FindAll(Input.touches, t => t.phase != TouchPhase.Ended), t =>
+					{
+						t.phase = t.phase == TouchPhase.Began ? TouchPhase.Stationary : t.phase;
+						return t;
+					});
 				}
 				break;
 			case "tilt":
@@ -131,11 +135,10 @@ public static class Commands
 				Input.touchSupported = true;
 				break;
 			case "click":
-				Need(Named(w, ref i, 0).GetComponent<Button>(), "Button").onClick.Invoke();
+				Need(Whole(w, 0).GetComponent<Button>(), "Button").onClick.Invoke();
 				break;
 			case "slide":
-				go = Named(w, ref i, 1);
-				Need(go.GetComponent<Slider>(), "Slider").value = Number(w, i);
+				Need(Whole(w, 1).GetComponent<Slider>(), "Slider").value = Number(w, w.Length - 1);
 				break;
 			case "send":
 				go = Named(w, ref i, 1);
@@ -152,7 +155,7 @@ public static class Commands
 				}
 				break;
 			case "destroy":
-				UnityEngine.Object.Destroy(Named(w, ref i, 0));
+				UnityEngine.Object.Destroy(Whole(w, 0));
 				break;
 			case "set":
 				go = Named(w, ref i, 2);
@@ -162,7 +165,7 @@ public static class Commands
 				PlayerPrefs.SetInt(Word(w, 1), (int)Number(w, 2));
 				break;
 			case "show":
-				Show(Named(w, ref i, 0), string.Join(" ", w, 1, w.Length - 1));
+				Show(Whole(w, 0), string.Join(" ", w, 1, w.Length - 1));
 				break;
 			default:
 				throw new CommandError("unknown command " + w[0]);
@@ -210,6 +213,15 @@ public static class Commands
 			}
 		}
 		throw new CommandError(w.Length - rest > i ? "no object named " + string.Join(" ", w, i, w.Length - rest - i) : "missing arguments");
+	}
+
+	/// <summary>
+	/// The object named by all the words after the command but the last `rest`.
+	/// </summary>
+	static GameObject Whole(string[] w, int rest)
+	{
+		string name = w.Length > rest + 1 ? string.Join(" ", w, 1, w.Length - 1 - rest) : throw new CommandError("missing arguments");
+		return Find(name) ?? throw new CommandError("no object named " + name);
 	}
 
 	static string Word(string[] w, int i)

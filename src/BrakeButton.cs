@@ -52,7 +52,8 @@ public class BrakeButton : MonoBehaviour
 			if (Application.isMobilePlatform)
 			{
 				// return control when the touch ends
-				if (inputTouchID >= Input.touchCount || (Input.touches[inputTouchID].phase == TouchPhase.Ended))
+				int index = System.Array.FindIndex(Input.touches, t => t.fingerId == inputTouchID);
+				if (index < 0 || (Input.touches[index].phase == TouchPhase.Ended))
 				{
 					grabbedControl = false;
 				}
@@ -125,7 +126,7 @@ public class BrakeButton : MonoBehaviour
 							if (magnitude < this.imageTransform.rect.width)
 							{
 								grabbedControl = true;
-								inputTouchID = a;
+								inputTouchID = Input.touches[a].fingerId;
 								break;
 							}
 						}

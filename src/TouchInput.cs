@@ -37,13 +37,14 @@ public class TouchInput : MonoBehaviour
 			if (Application.isMobilePlatform)
 			{
 				// return control when the touch ends
-				if (inputTouchID >= Input.touchCount || (Input.touches[inputTouchID].phase == TouchPhase.Ended))
+				int index = System.Array.FindIndex(Input.touches, t => t.fingerId == inputTouchID);
+				if (index < 0 || (Input.touches[index].phase == TouchPhase.Ended))
 				{
 					grabbedControl = false;
 				}
 				else
 				{
-					pos = Input.touches[inputTouchID].position;
+					pos = Input.touches[index].position;
 				}
 			}
 			else if (!Input.GetMouseButton(0))
@@ -82,7 +83,7 @@ public class TouchInput : MonoBehaviour
 					if ((touchPos - this.imageTransform.position).magnitude < this.imageTransform.rect.width)
 					{
 						grabbedControl = true;
-						inputTouchID = a;
+						inputTouchID = Input.touches[a].fingerId;
 						break;
 					}
 				}

@@ -61,7 +61,6 @@ public static class PlayerPrefs {
 }
 
 public static class Screen {
-	public static int width { get; set; } = 1280;
 	public static int height { get; set; } = 720;
 	public static int sleepTimeout { get; set; }
 }

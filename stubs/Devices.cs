@@ -79,14 +79,7 @@ public class Camera : Behaviour {
 }
 
 public class Animator : Behaviour {
-	internal string state;
-	internal int layer;
-	internal float normalizedTime;
-	public void Play(string stateName, int layer, float normalizedTime) {
-		state = stateName;
-		this.layer = layer;
-		this.normalizedTime = normalizedTime;
-	}
+	public void Play(string stateName, int layer, float normalizedTime) { }
 }
 
 public class Canvas : Behaviour { }

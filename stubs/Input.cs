@@ -12,19 +12,17 @@ public struct Touch {
 	public TouchPhase phase { get; set; }
 }
 
-public enum KeyCode {
-	None, Backspace, Tab, Return, Escape, Space,
-	Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-	A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-	UpArrow, DownArrow, RightArrow, LeftArrow,
-}
+public enum KeyCode { UpArrow, DownArrow, LeftArrow, RightArrow, Space, Escape, C }
 
 public static class Input {
 	static HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
 	static bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
 
 	public static Vector3 acceleration { get; set; }
-	public static Vector3 mousePosition { get; set; }
+	static Vector3 mouse;
+
+	/// Touches work the mouse as in Unity: while a finger is down, the first one is button 0.
+	public static Vector3 mousePosition { get => touchCount > 0 ? (Vector3)touches[0].position : mouse; set => mouse = value; }
 	public static Touch[] touches { get; set; } = new Touch[0];
 	public static int touchCount => touches.Length;
 	public static bool touchSupported { get; set; }
@@ -45,9 +43,9 @@ public static class Input {
 
 	public static bool GetKey(KeyCode key) => held.Contains(key);
 	public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-	public static bool GetMouseButton(int button) => mouseHeld[button];
-	public static bool GetMouseButtonDown(int button) => mouseDown[button];
-	public static bool GetMouseButtonUp(int button) => mouseUp[button];
+	public static bool GetMouseButton(int button) => mouseHeld[button] || button == 0 && touchCount > 0 && touches[0].phase < TouchPhase.Ended;
+	public static bool GetMouseButtonDown(int button) => mouseDown[button] || button == 0 && touchCount > 0 && touches[0].phase == TouchPhase.Began;
+	public static bool GetMouseButtonUp(int button) => mouseUp[button] || button == 0 && touchCount > 0 && touches[0].phase >= TouchPhase.Ended;
 
 	public static float GetAxis(string axisName) {
 		if (axisName == "Horizontal") return (GetKey(KeyCode.RightArrow) ? 1 : 0) - (GetKey(KeyCode.LeftArrow) ? 1 : 0);

@@ -15,9 +15,6 @@ public struct Vector2 {
 		this = m > 1e-5f ? new Vector2(x / m, y / m) : zero;
 	}
 	public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-	public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-	public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-	public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 	public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
 	public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
@@ -165,8 +162,8 @@ public struct Color {
 }
 
 public struct Rect {
-	public float x, y, width, height;
-	public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+	public float width;
+	public Rect(float width) { this.width = width; }
 }
 
 public struct Keyframe {

@@ -118,7 +118,7 @@ public class Component : Object {
 	public GameObject gameObject => go;
 	public Transform transform => go.transform;
 	public override string name { get => go.name; set => go.name = value; }
-	public string tag { get => go.tag; set => go.tag = value; }
+	public string tag => go.tag;
 	public T GetComponent<T>() => go.GetComponent<T>();
 }
 
@@ -126,14 +126,12 @@ public class Behaviour : Component {
 	public bool enabled { get; set; } = true;
 }
 
-public class YieldInstruction { }
-
-public sealed class WaitForSeconds : YieldInstruction {
+public sealed class WaitForSeconds {
 	internal float seconds;
 	public WaitForSeconds(float seconds) { this.seconds = seconds; }
 }
 
-public sealed class Coroutine : YieldInstruction {
+public sealed class Coroutine {
 	internal MonoBehaviour owner;
 	internal string methodName;
 	internal IEnumerator routine;

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine;
 
-public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+public enum ForceMode { Force, Acceleration }
 
 public class Rigidbody : Component {
 	public Vector3 velocity;
@@ -20,9 +20,7 @@ public class Rigidbody : Component {
 		float dt = Time.deltaTime;
 		switch (mode) {
 			case ForceMode.Force: pending += force * (dt / mass); break;
-			case ForceMode.Acceleration: pending += force * dt; break;
-			case ForceMode.Impulse: pending += force / mass; break;
-			default: pending += force; break;
+			default: pending += force * dt; break;
 		}
 	}
 }
@@ -56,7 +54,6 @@ public class SphereCollider : Collider {
 
 public class Collision {
 	public GameObject gameObject;
-	public Collider collider;
 }
 
 public struct Ray {
@@ -130,8 +127,8 @@ public static class Physics {
 			}
 		}
 		foreach (var (a, b) in nowContacts.Except(contacts).ToArray()) {
-			Notify(a.gameObject, "OnCollisionEnter", new Collision { gameObject = b.gameObject, collider = b });
-			Notify(b.gameObject, "OnCollisionEnter", new Collision { gameObject = a.gameObject, collider = a });
+			Notify(a.gameObject, "OnCollisionEnter", new Collision { gameObject = b.gameObject });
+			Notify(b.gameObject, "OnCollisionEnter", new Collision { gameObject = a.gameObject });
 		}
 		contacts = nowContacts;
 

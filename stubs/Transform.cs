@@ -91,5 +91,5 @@ public sealed class RectTransform : Transform {
 		get => localPosition;
 		set => localPosition = new Vector3(value.x, value.y, localPosition.z);
 	}
-	public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
+	public Rect rect => new Rect(sizeDelta.x);
 }

@@ -20,7 +20,6 @@ namespace UnityEngine.Events {
 	public class UnityEvent<T0> : UnityEventBase {
 		List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-		public void RemoveAllListeners() => listeners.Clear();
 		public void Invoke(T0 arg0) {
 			foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0);
 		}
@@ -45,14 +44,12 @@ namespace UnityEngine.UI {
 
 	public class Image : Graphic { }
 
-	public class Selectable : UIBehaviour { }
-
-	public class Button : Selectable {
+	public class Button : UIBehaviour {
 		public class ButtonClickedEvent : UnityEvent { }
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
 	}
 
-	public class Slider : Selectable {
+	public class Slider : UIBehaviour {
 		public class SliderEvent : UnityEvent<float> { }
 		public SliderEvent onValueChanged = new SliderEvent();
 		float min, max = 1, current;

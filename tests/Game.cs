@@ -44,10 +44,7 @@ static class G
 		Step(90);
 	}
 
-	public static void Step(int n = 1)
-	{
-		for (int i = 0; i < n; i++) Application.Step();
-	}
+	public static void Step(int n = 1) => Commands.Run("step " + n);
 
 	public static GameObject Find(string name) => Resources.FindObjectsOfTypeAll<GameObject>().First(g => g.name == name);
 	public static T Get<T>(string name) => Find(name).GetComponent<T>();
@@ -60,8 +57,8 @@ static class G
 		Input.SetKey(key, false);
 	}
 
-	public static void Touch(Vector2 at, TouchPhase phase) =>
-		Input.touches = new[] { new Touch { fingerId = 0, position = at, phase = phase } };
+	public static void Touch(Vector2 at, TouchPhase phase, int finger = 0) =>
+		Commands.Run(FormattableString.Invariant($"touch {finger} {at.x} {at.y} {phase}"));
 
 	public static void Mouse(Vector2 at, bool down)
 	{

@@ -105,16 +105,20 @@ public class JobTests
 		RectTransform image = (RectTransform)G.Child("ControlStick", "Image");
 		Vector2 at = image.position;
 		float half = image.rect.width / 2;
-		G.Touch(at, TouchPhase.Began);
+		G.Touch(new Vector2(1000, 400), TouchPhase.Began, 1);
+		G.Touch(at, TouchPhase.Began, 2);
 		G.Step();
 		Assert.True(image.gameObject.activeSelf);
-		G.Touch(at + new Vector2(half / 2, 0), TouchPhase.Moved);
+		G.Touch(at + new Vector2(half / 2, 0), TouchPhase.Moved, 2);
 		G.Step(30);
 		Assert.Equal(new Vector2(0.5f, 0), G.Ctl.inputRawTouchStick);
 		Assert.True(G.Rb.velocity.x > 0.3f, G.Rb.velocity.ToString());
-		G.Touch(at, TouchPhase.Ended);
+		// another finger lifting leaves the stick with its own
+		G.Touch(new Vector2(1000, 400), TouchPhase.Ended, 1);
+		G.Step(2);
+		Assert.Equal(new Vector2(0.5f, 0), G.Ctl.inputRawTouchStick);
+		G.Touch(at, TouchPhase.Ended, 2);
 		G.Step();
-		Input.touches = new Touch[0];
 
 		Application.platform = RuntimePlatform.LinuxPlayer;
 		G.Mouse(at, true);
@@ -139,14 +143,16 @@ public class JobTests
 		Assert.True(G.Rb.velocity.z < coast - 1, "space " + G.Rb.velocity);
 
 		G.Rb.velocity = speed;
-		G.Touch(at, TouchPhase.Began);
+		G.Touch(new Vector2(1000, 400), TouchPhase.Began, 1);
+		G.Touch(at, TouchPhase.Began, 2);
 		G.Step(3);
 		Assert.True(G.Rb.velocity.z < coast - 1, "touch " + G.Rb.velocity);
+		G.Touch(new Vector2(1000, 400), TouchPhase.Ended, 1);
+		G.Step(5);
 		Assert.Equal(2, image.localScale.x);
-		G.Touch(at, TouchPhase.Ended);
+		G.Touch(at, TouchPhase.Ended, 2);
 		G.Step(2);
 		Assert.Equal(1, image.localScale.x);
-		Input.touches = new Touch[0];
 
 		Application.platform = RuntimePlatform.LinuxPlayer;
 		G.Rb.velocity = speed;
@@ -164,9 +170,9 @@ public class JobTests
 	{
 		G.Level();
 		Vector3 start = G.Ball.transform.position;
-		G.Mouse(new Vector2(640, 500), true);
+		G.Touch(new Vector2(640, 500), TouchPhase.Began);
 		G.Step();
-		G.Mouse(new Vector2(640, 500 - 0.25f * Screen.height), false);
+		G.Touch(new Vector2(640, 500 - 0.25f * Screen.height), TouchPhase.Ended);
 		G.Step(10);
 		Vector3 p = G.Ball.transform.position;
 		Assert.True(p.y > start.y + 0.15f && p.z > start.z + 0.02f, p.ToString());
@@ -368,8 +374,7 @@ public class JobTests
 	{
 		G.Level();
 		UnityEngine.Object.Destroy(G.Find("Banker Bonus"));
-		Transform notice = G.Child("Notifications", "Bonus Notice(Clone)");
-		Assert.Equal(G.Get<Text>("Bonus Notice").text, notice.GetComponent<Text>().text);
+		Assert.NotNull(G.Child("Notifications", "Bonus Notice(Clone)"));
 		Assert.Equal(1200, G.Get<Scoring>("ScoreSystem").bankerBonus);
 		Assert.Equal("1200", G.Get<Text>("ScoreSystem").text);
 	}

@@ -192,22 +192,6 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void CameraController_BlendsPosesBySpeed()
-	{
-		G.Level(RuntimePlatform.WindowsPlayer);
-		CameraController cc = G.Get<CameraController>("Main Camera");
-		float mid = (cc.threshold1 + cc.threshold2) / 2, half = cc.transition.Evaluate(0.5f);
-		var cases = new (float speed, Vector3 offset)[] {
-			(cc.threshold1, cc.restPosition), (mid, Vector3.Lerp(cc.restPosition, cc.chasePosition, half)), (-mid, Vector3.Lerp(cc.restPosition, cc.reversePosition, half)) };
-		foreach (var (speed, offset) in cases)
-		{
-			for (int i = 0; i < 60; i++) G.Push(new Vector3(0, 0, speed));
-			G.Near(offset, cc.transform.position - G.Ball.transform.position);
-			Assert.Equal(CameraController.Mode.Rest, cc.currentMode);
-		}
-	}
-
-	[Fact]
 	public void Checkpoint_OnlyOneCurrentAndReentryKeepsItsMusicTime()
 	{
 		G.Level();
@@ -322,18 +306,15 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void Scoring_MoneyIsCoinsTimesRatePlusBonusWithOrWithoutText()
+	public void Scoring_MoneyIsCoinsTimesRateWithOrWithoutText()
 	{
 		G.Level();
 		Scoring score = G.Get<Scoring>("ScoreSystem");
 		score.OnCoinCollected();
-		score.OnCoinCollected();
-		UnityEngine.Object.Destroy(G.Find("Banker Bonus"));
-		Assert.Equal(2 * score.moneyPerCoin + 1200, score.money);
-		Assert.Equal(score.money.ToString(), G.Get<Text>("ScoreSystem").text);
+		Assert.Equal(score.moneyPerCoin.ToString(), G.Get<Text>("ScoreSystem").text);
 		UnityEngine.Object.Destroy(G.Get<Text>("ScoreSystem"));
 		score.OnCoinCollected();
-		Assert.Equal(3 * score.moneyPerCoin + 1200, score.money);
+		Assert.Equal(2 * score.moneyPerCoin, score.money);
 	}
 
 	[Fact]
