@@ -98,13 +98,9 @@ internal static class Engine {
 		foreach (AudioSource source in Object.FindObjectsOfType<AudioSource>()) source.Advance(1f / 60f);
 		Input.EndFrame();
 		inFrame = false;
-		foreach (Object o in toDestroy.ToArray()) DestroyImmediateSafe(o);
+		foreach (Object o in toDestroy.ToArray()) Object.DestroyImmediate(o);
 		toDestroy.Clear();
 		if (pendingLevel != null) Load(pendingLevel);
-	}
-
-	static void DestroyImmediateSafe(Object o) {
-		if (o) DestroyNow(o);
 	}
 
 	static bool Ready(Coroutine co) {

@@ -85,7 +85,6 @@ public struct Quaternion {
 
 	/// Unity's order: z first, then x, then y.
 	public static Quaternion Euler(Vector3 e) => Axis(Vector3.up, e.y) * Axis(Vector3.right, e.x) * Axis(Vector3.forward, e.z);
-	public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
 
 	public Vector3 eulerAngles {
 		get {

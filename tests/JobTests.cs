@@ -77,7 +77,7 @@ public class JobTests
 		G.Level();
 		GameObject cam = G.Find("Main Camera");
 		cam.GetComponent<CameraController>().enabled = false;
-		cam.transform.rotation = Quaternion.Euler(0, 90, 0);
+		cam.transform.rotation = Quaternion.Euler(new Vector3(0, 90, 0));
 		G.Key(KeyCode.UpArrow, 20);
 		Assert.True(G.Ctl.keyboard);
 		Assert.True(G.Rb.velocity.x > 1 && Math.Abs(G.Rb.velocity.z) < 0.01f, G.Rb.velocity.ToString());
