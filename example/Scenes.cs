@@ -195,6 +195,7 @@ public static class Scenes
 		ai.idle2 = Sprite("dragon_idle2");
 		ai.attack1 = Sprite("dragon_attack");
 		ai.attackSound = Clip("dragon_roar");
+		ai.attackMode = DragonAI.AttackMode.AttacksWhereYouWere;
 		ai.totalDiveTime = 1;
 		ai.appearFromPosition = new Vector3(0, 8, 10);
 		ai.dropAnimation = Curve(0, 0, 1, 1);

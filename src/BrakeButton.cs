@@ -73,7 +73,11 @@ public class BrakeButton : MonoBehaviour
 			// The ball can be missing or replaced, so it is looked up again before braking.
 			if (control == null)
 			{
-				control = GameObject.Find("Ball").GetComponent<Control>();
+				GameObject ball = GameObject.Find("Ball");
+				if (ball != null)
+				{
+					control = ball.GetComponent<Control>();
+				}
 			}
 			if (this.control != null)
 			{

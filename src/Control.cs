@@ -349,7 +349,7 @@ public class Control : MonoBehaviour {
 		if (reappearTimer < 1) {
 			GetComponent<Rigidbody>().useGravity = false;
 			reappearTimer += Time.deltaTime;
-			float ease = Mathf.Max(0, reappearTimer);
+			float ease = Mathf.Clamp01(reappearTimer);
 			gameObject.transform.localScale = Vector3.one * ease;
 			chap.transform.localScale = Vector3.one * ease * 0.058f;
 			GetComponent<Rigidbody>().velocity = Vector3.zero;
@@ -481,8 +481,8 @@ public class Control : MonoBehaviour {
 		if (rb != null && Camera.main != null) {
 			// first check virtual screen pad
 			if (touchInput.visible) {
-				// The stick force is applied in addition to the tilt or keyboard branch below,
-				// which still runs this step.
+				// The stick force replaces tilt: the tilt branch below is skipped and the keyboard
+				// axes are zero while the stick shows.
 				ApplyInput(inputRawTouchStick, stickBaseMultiplier);
 			}
 
@@ -491,7 +491,7 @@ public class Control : MonoBehaviour {
 
 			float x = 0;
 
-			if (!keyboard) {
+			if (!keyboard && !touchInput.visible) {
 				Vector3 input = inputRawTilt;
 
 				float multiplier = tiltStrength;

@@ -208,11 +208,14 @@ public class DragonAI : MonoBehaviour
 				currentState = State.Attack;
 				attackTimer = 0f;
 				
-				currentTarget = other.transform.position;
+				if (target == null || attackMode != AttackMode.AttacksTargetSpot)
+				{
+					currentTarget = other.transform.position;
+				}
 				if (target != null)
 				{
-					// The dive keeps the ball's X and Z but takes its height from the Target child
-					// when there is one.
+					// Outside the target-spot mode the dive keeps the ball's X and Z but takes its
+					// height from the Target child when there is one.
 					currentTarget.y = target.position.y;
 				}
 				

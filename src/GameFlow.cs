@@ -613,7 +613,7 @@ public class GameFlow : MonoBehaviour {
 				
 				if (checkpointComponent.isCurrentCheckpoint)
 				{
-					foundCurrent = true;
+					foundCurrent = cpnum + 1 < checkpoints.Count;
 				}
 				
 			}

@@ -33,9 +33,7 @@ public class JumpControl : MonoBehaviour {
 		switch( phase ) {
 		case Phase.WaitForFirstInput:
 			if( onFloor ) {
-				// Touch is only taken when more than one finger is down; a single touch falls
-				// through to the mouse branch.
-				if( Input.touchSupported && Input.touchCount > 1 ) {
+				if( Input.touchSupported && Input.touchCount > 0 ) {
 					Touch t = Input.GetTouch(0);
 					if( t.phase == TouchPhase.Began ) {
 						inputMethod = InputMethod.Touch;
@@ -64,7 +62,7 @@ public class JumpControl : MonoBehaviour {
 				}
 				break;
 			case InputMethod.Touch:
-				if( Input.touchCount > 1 ) {
+				if( Input.touchCount > 0 ) {
 					Touch t = Input.GetTouch(0);
 					if( t.phase == TouchPhase.Ended ) {
 						release = true;

@@ -15,8 +15,9 @@ public class SpawnBonusOnDisable : MonoBehaviour {
 
 	void OnDestroy()
 	{
-		// Stays null if destroyed before Start ran, and then no bonus is paid.
-		if (igm != null)
+		// Stays null if destroyed before Start ran, and then no bonus is paid; nor is one
+		// when the scene unloads.
+		if (igm != null && gameObject.scene.isLoaded)
 		{
 			igm.SpawnNotification();
 			Scoring scoring = GameObject.FindObjectOfType<Scoring>();

@@ -16,6 +16,7 @@ internal static class Engine {
 	internal static int holdAwake;
 	internal static bool inFrame;
 	internal static string pendingLevel;
+	internal static bool unloading;
 	static Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
 
 	internal static MethodInfo FindMethod(Type type, string name, bool withArgument) {
@@ -150,8 +151,10 @@ internal static class Engine {
 
 	internal static void Load(string name) {
 		pendingLevel = null;
+		unloading = true;
 		foreach (MonoBehaviour mb in objects.SelectMany(g => g.components).OfType<MonoBehaviour>().ToArray())
 			if (mb.awoken && !mb.destroyed) Call(mb, "OnDestroy");
+		unloading = false;
 		foreach (GameObject go in objects) {
 			go.destroyed = true;
 			foreach (Component c in go.components) c.destroyed = true;

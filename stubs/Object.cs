@@ -65,6 +65,7 @@ public sealed class GameObject : Object {
 	public GameObject gameObject => this;
 	public bool activeSelf => active;
 	public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+	public Scene scene => new Scene { isLoaded = !Engine.unloading };
 
 	public void SetActive(bool value) {
 		if (active == value) return;
@@ -111,6 +112,11 @@ public sealed class GameObject : Object {
 
 	public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 	public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+}
+
+/// The scene an object is in (UnityEngine.SceneManagement in Unity); not loaded while it unloads.
+public struct Scene {
+	public bool isLoaded { get; internal set; }
 }
 
 public class Component : Object {

@@ -102,6 +102,11 @@ public class JobTests
 	{
 		G.Level();
 		G.Get<TouchInput>("ControlStick").visible = true;
+		// tilt is off while the stick shows
+		Input.acceleration = G.Tilt(G.Ctl.maxForwardAngle - 5);
+		G.Step(30);
+		Assert.Equal(0, G.Rb.velocity.z, 0.001f);
+		Input.acceleration = Vector3.zero;
 		RectTransform image = (RectTransform)G.Child("ControlStick", "Image");
 		Vector2 at = image.position;
 		float half = image.rect.width / 2;
@@ -176,6 +181,17 @@ public class JobTests
 		G.Step(10);
 		Vector3 p = G.Ball.transform.position;
 		Assert.True(p.y > start.y + 0.15f && p.z > start.z + 0.02f, p.ToString());
+
+		// two fingers go down, the other one lifts first: the swipe still jumps
+		G.Step(60);
+		G.Touch(new Vector2(640, 500), TouchPhase.Began);
+		G.Touch(new Vector2(100, 100), TouchPhase.Began, 1);
+		G.Step();
+		G.Touch(new Vector2(100, 100), TouchPhase.Ended, 1);
+		G.Step();
+		G.Touch(new Vector2(640, 500 - 0.25f * Screen.height), TouchPhase.Ended);
+		G.Step(3);
+		Assert.True(G.Rb.velocity.y > 1, G.Rb.velocity.ToString());
 	}
 
 	[Fact]
@@ -273,6 +289,12 @@ public class JobTests
 		Assert.Equal(3, G.Flow.lives);
 		G.Step();
 		Assert.True(G.Find("Life 3").activeSelf);
+		// leaving the level gives no life
+		G.Level();
+		GameFlow flow = G.Flow;
+		flow.lives = 2;
+		flow.LoadTitle();
+		Assert.Equal(2, flow.lives);
 	}
 
 	[Fact]
